@@ -11,16 +11,11 @@ public partial class JpegImage : Page
 {
     protected void Page_Load(object sender, EventArgs e)
     {
-        Random random = new Random();
         using (Bitmap bitmap = new Bitmap(180, 50))
         using (Graphics graphics = Graphics.FromImage(bitmap))
         using (Font font = new Font(FontFamily.GenericSansSerif, 24, FontStyle.Bold))
         {
             graphics.Clear(Color.WhiteSmoke);
-            for (int i = 0; i < 10; i++)
-            {
-                graphics.DrawLine(Pens.Silver, random.Next(180), random.Next(50), random.Next(180), random.Next(50));
-            }
             graphics.DrawString(SessionManager.GetSessionValue("CaptchaImageText"), font, Brushes.DarkBlue, 10, 8);
             Response.Clear();
             Response.ContentType = "image/jpeg";

@@ -20,7 +20,7 @@
                 <tr><td colspan="2"><div id="dialogform" runat="server"></div></td></tr>
                 <tr><td id="tdCaptcha" runat="server" colspan="2">
                     <img src="<%= strJpegImagePath %>" alt="Captcha" />
-                    <asp:ImageButton ID="imgbtn_RefreshCaptcha" runat="server" AlternateText="Refresh" CausesValidation="false" OnClick="imgbtn_RefreshCaptcha_Click" /><br />
+                    <asp:ImageButton ID="imgbtn_RefreshCaptcha" runat="server" ImageUrl="~/Files/Refresh.png" AlternateText="Refresh" CausesValidation="false" OnClick="imgbtn_RefreshCaptcha_Click" /><br />
                     Enter the code shown <asp:TextBox ID="txtCode" runat="server" MaxLength="6" />
                     <asp:Label ID="lblCaptchaError" runat="server" Visible="false" /></td></tr>
             </table>
