@@ -22,7 +22,7 @@ public class RegistrationTests
         Site.SetParameter("VTS_OTP_AUTH", "OFF");
         Site.SetParameter("VTS_CAPTCHA", "OFF");
         Site.SetParameter("VTS_ACTIVATION", "ON");
-        odin.Purge();
+        Site.Drain(odin);
     }
 
     private object Registered(string column, string id = null)

@@ -122,6 +122,23 @@ public class Site
         return queue;
     }
 
+    /// <summary>
+    /// Takes what earlier runs left on the queue (a receive also declares the queue in RabbitMQ, a purge does not)
+    /// </summary>
+    public static void Drain(MessageQueue queue)
+    {
+        try
+        {
+            while (true)
+            {
+                queue.Receive(TimeSpan.FromMilliseconds(200));
+            }
+        }
+        catch (MessageQueueException)
+        {
+        }
+    }
+
     public static User Received(MessageQueue queue)
     {
         return (User)queue.Receive(TimeSpan.FromSeconds(5)).Body;
