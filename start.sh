@@ -18,13 +18,13 @@ rabbitmqctl status > /dev/null 2>&1 || service rabbitmq-server start
 
 # the mail server and SMS gateway: each mail lands as a file in Mail/
 pkill -x smtp-sink || true
-smtp-sink -u root -d "$SITE/Mail/%H%M%S." 127.0.0.1:2525 10 &
+smtp-sink -u root -d "$SITE/Mail/%H%M%S." 127.0.0.1:2525 10 > Logs/smtp-sink.log 2>&1 < /dev/null &
 
 pkill -f fastcgi-mono-server4 || true
-nginx -p "$SITE/" -c nginx.conf -s stop 2>/dev/null || true
+pkill -f "nginx: master process nginx -p" || true
 sleep 1
 export MONO_MESSAGING_PROVIDER=Mono.Messaging.RabbitMQ.RabbitMQMessagingProvider,Mono.Messaging.RabbitMQ
-nohup fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:9000 > Logs/fastcgi.log 2>&1 &
+nohup fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:9000 > Logs/fastcgi.log 2>&1 < /dev/null &
 nginx -p "$SITE/" -c nginx.conf
 
 for i in $(seq 1 60); do
