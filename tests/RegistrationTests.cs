@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Messaging;
@@ -10,7 +11,7 @@ using Xunit;
 /// <summary>
 /// The jobs of the registration page, run through the started site (start.sh)
 /// </summary>
-public class RegistrationTests
+public class RegistrationTests : IDisposable
 {
     private readonly Site site = new Site();
     private readonly MessageQueue odin = Site.Odin();
@@ -23,6 +24,14 @@ public class RegistrationTests
         Site.SetParameter("VTS_CAPTCHA", "OFF");
         Site.SetParameter("VTS_ACTIVATION", "ON");
         Site.Drain(odin);
+    }
+
+    public void Dispose()
+    {
+        foreach (string name in new[] { "VTS_OTP_AUTH", "VTS_CAPTCHA", "VTS_ACTIVATION" })
+        {
+            Site.SetParameter(name, "ON");
+        }
     }
 
     private object Registered(string column, string id = null)
