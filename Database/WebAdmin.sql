@@ -35,7 +35,7 @@ INSERT INTO messages (message_code, message_text) VALUES
 ('WAVTS9', 'Password does not meet the password policy'),
 ('WAVTS10', 'Password and confirm password do not match'),
 ('WAVTS11', 'Invalid OTP, attempt'),
-('WAVTS12', 'Maximum OTP attempts exceeded. Click Back and submit again'),
+('WAVTS12', 'Maximum OTP attempts exceeded. Submit the form again for a new OTP'),
 ('WAVTS13', 'Please enter the OTP'),
 ('WAVTS15', 'Your registration is complete and your account is active'),
 ('WAVTS16', 'This activation link is invalid or has already been used'),
