@@ -3,7 +3,6 @@ using System.Data;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using LORVETRO.GenericBL;
-using Npgsql;
 
 public partial class UserControls_UserRegister : UserControl
 {
@@ -20,15 +19,9 @@ public partial class UserControls_UserRegister : UserControl
     /// <summary>
     /// Fills the list from the WebAdmin database: text from the first column, value from the second
     /// </summary>
-    private void BindList(DropDownList ddlList, string strSql, object value = null)
+    private void BindList(DropDownList ddlList, string strSql, params object[] values)
     {
-        DataTable dt = new DataTable();
-        using (NpgsqlConnection conn = new NpgsqlConnection(GenericConfigManager.WEBADMIN_CONN_STRING))
-        using (NpgsqlDataAdapter adapter = new NpgsqlDataAdapter(strSql, conn))
-        {
-            adapter.SelectCommand.Parameters.AddWithValue("p0", value ?? DBNull.Value);
-            adapter.Fill(dt);
-        }
+        DataTable dt = DataAccess.GetDataSet(GenericConfigManager.WEBADMIN_CONN_STRING, strSql, values).Tables[0];
         ddlList.DataTextField = dt.Columns[0].ColumnName;
         ddlList.DataValueField = dt.Columns[1].ColumnName;
         ddlList.DataSource = dt;

@@ -75,7 +75,7 @@ public class RegistrationTests : IDisposable
     }
 
     [Fact]
-    public void AvailabilityOfUserIdAndMobileShowsAsTheyAreTyped()
+    public void AvailabilityOfUserIdAndMobileShowsAsTheyAreTypedAndTakenOnesRefuse()
     {
         site.Get();
         site.Post(new Dictionary<string, string> { ["ucUserRegister$txtUserId"] = userId }, "ucUserRegister$txtUserId");
@@ -85,12 +85,16 @@ public class RegistrationTests : IDisposable
         Assert.Equal(Site.Message("WAVTS1"), site.Text("ucUserRegister_lblUserID"));
         site.Post(Site.Form(userId, mobile));
 
+        string otherId = Site.NewId("U"), otherMobile = Site.NewId("9");
         Site other = new Site();
         other.Get();
-        other.Post(new Dictionary<string, string> { ["ucUserRegister$txtUserId"] = userId }, "ucUserRegister$txtUserId");
+        other.Post(Site.Form(userId, otherMobile));
         Assert.Equal(Site.Message("WAVTS2"), other.Text("ucUserRegister_lblUserID"));
-        other.Post(new Dictionary<string, string> { ["ucUserRegister$txtMobile"] = mobile }, "ucUserRegister$txtMobile");
+        other.Get();
+        other.Post(Site.Form(otherId, mobile));
         Assert.Equal(Site.Message("WAVTS5"), other.Text("ucUserRegister_lblMobileNoAvail"));
+        Assert.Null(Registered("status", otherId));
+        Assert.Equal(0L, Site.Sql("SELECT COUNT(*) FROM new_user_registration WHERE mobile_no = @p0", GenericMethods.Compress(otherMobile)));
     }
 
     [Fact]
@@ -216,24 +220,6 @@ public class RegistrationTests : IDisposable
 
         Assert.Equal(Site.Message(code), site.Text(label));
         Assert.Null(Registered("status"));
-    }
-
-    [Fact]
-    public void TakenUserIdOrMobileIsRefused()
-    {
-        site.Get();
-        site.Post(Site.Form(userId, mobile));
-        string otherId = Site.NewId("U"), otherMobile = Site.NewId("9");
-
-        Site other = new Site();
-        other.Get();
-        other.Post(Site.Form(userId, otherMobile));
-        Assert.Equal(Site.Message("WAVTS2"), other.Text("ucUserRegister_lblUserID"));
-        other.Get();
-        other.Post(Site.Form(otherId, mobile));
-        Assert.Equal(Site.Message("WAVTS5"), other.Text("ucUserRegister_lblMobileNoAvail"));
-        Assert.Null(Registered("status", otherId));
-        Assert.Equal(0L, Site.Sql("SELECT COUNT(*) FROM new_user_registration WHERE mobile_no = @p0", GenericMethods.Compress(otherMobile)));
     }
 
     [Fact]

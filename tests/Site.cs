@@ -8,7 +8,7 @@ using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Web;
 using LORVETRO.UserBL;
-using Npgsql;
+using LORVETRO.GenericBL;
 
 /// <summary>
 /// The started site as a browser sees it (cookies kept, hidden fields of the last answer posted back),
@@ -91,16 +91,7 @@ public class Site
 
     public static object Sql(string sql, params object[] values)
     {
-        using (NpgsqlConnection conn = new NpgsqlConnection("Host=127.0.0.1;Database=webadmin;Username=webadmin;Password=webadmin"))
-        using (NpgsqlCommand cmd = new NpgsqlCommand(sql, conn))
-        {
-            for (int i = 0; i < values.Length; i++)
-            {
-                cmd.Parameters.AddWithValue("p" + i, values[i]);
-            }
-            conn.Open();
-            return cmd.ExecuteScalar();
-        }
+        return DataAccess.ExecuteScalar("Host=127.0.0.1;Database=webadmin;Username=webadmin;Password=webadmin", sql, values);
     }
 
     public static void SetParameter(string name, string value)

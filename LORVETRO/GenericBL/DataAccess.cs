@@ -7,7 +7,7 @@ namespace LORVETRO.GenericBL
     /// <summary>
     /// Runs SQL on the WebAdmin database; the values are passed as @p0, @p1, ...
     /// </summary>
-    internal static class DataAccess
+    public static class DataAccess
     {
         private static T Run<T>(string connString, string sql, object[] values, Func<NpgsqlCommand, T> action)
         {
