@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="frmNewUserRegistrationS.aspx.cs" Inherits="NewUserRegistrationS" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeFile="frmNewUserRegistrationS.aspx.cs" Inherits="NewUserRegistrationS" ViewStateEncryptionMode="Always" %>
 <%@ Register TagPrefix="uc" TagName="UserRegister" Src="~/UserControls/UserRegister.ascx" %>
 <!DOCTYPE html>
 <html>
