@@ -712,6 +712,7 @@ public partial class NewUserRegistrationS : BasePage
                 return false;
             }
             lblCaptchaError.Visible = false;
+            SetCaptcha();
             return true;
         }
         catch (Exception err)

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Messaging;
+using System.Text;
+using System.Text.RegularExpressions;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
 using Xunit;
@@ -104,7 +106,9 @@ public class RegistrationTests : IDisposable
         form["ucUserRegister$txtOtherState"] = "Goa " + userId;
         form["ucUserRegister$txtOtherCity"] = "Panaji " + userId;
         site.Get();
+        byte[] captcha = site.GetBytes("http://127.0.0.1:8080/JpegImage.aspx");
         site.Post(form);
+        Assert.NotEqual(captcha, site.GetBytes("http://127.0.0.1:8080/JpegImage.aspx"));
 
         Assert.Equal(Parameter("VTS_REGISTRATION_MESSAGE"), site.Text("lblLogonMsg"));
         Assert.Equal(2, Registered("status"));
@@ -139,6 +143,8 @@ public class RegistrationTests : IDisposable
         site.Get();
         site.Post(Site.Form(userId, mobile));
         Assert.Contains(mobile, site.Text("lblOTPHeaderMessage"));
+        string viewState = Regex.Match(site.Html, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;
+        Assert.DoesNotContain("abc123x", Encoding.UTF8.GetString(Convert.FromBase64String(viewState)));
         Assert.Null(Registered("status"));
         string otp = (string)Site.Sql("SELECT otp FROM otp WHERE mobile_no = @p0", mobile);
         Assert.Contains(otp, Site.Mails(mobile + "@sms.localhost").Single());
