@@ -92,8 +92,7 @@ public partial class NewUserRegistrationS : BasePage
                     revPassword.ValidationExpression = "(?!^[0-9]*$)(?!^[a-zA-Z]*$)^([a-zA-Z0-9<>',._:;~!@#$%^&*()+-{}=\"|]{6," + LORVETRO.GenericBL.ConfigManager.PASSWORD_LENGTH + "})$";
                     txtConfirmPwd.MaxLength = Convert.ToInt32(LORVETRO.GenericBL.ConfigManager.PASSWORD_LENGTH);
                     revConfPwd.ValidationExpression = "(?!^[0-9]*$)(?!^[a-zA-Z]*$)^([a-zA-Z0-9<>',._:;~!@#$%^&*()+-{}=\"|]{6," + LORVETRO.GenericBL.ConfigManager.PASSWORD_LENGTH + "})$";
-                    var Dispclaimer = this.Page.FindControl("divDisclaimer") as HtmlGenericControl;
-                    Dispclaimer.InnerHtml = GetHTMLData("~/Files/DisclaimerVTS.htm", "VTSDisclaimer");
+                    divDisclaimer.InnerHtml = GetHTMLData("~/Files/DisclaimerVTS.htm", "VTSDisclaimer");
                 }
                 if (LORVETRO.GenericBL.ConfigManager.VTS_CAPTCHA == "OFF")
                 {
@@ -186,7 +185,6 @@ public partial class NewUserRegistrationS : BasePage
         {
             if (strActivationGuid.Trim().Length != 0)
             {
-                string strWebAdminConnString = LORVETRO.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING;
                 DataTable dtForODINMessage = new DataTable();
                 LORVETRO.GenericBL.GenericResponse response = LORVETRO.UserBL.User.GetVTSUserDetails(strActivationGuid, 2, LORVETRO.GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING);
                 if (response.ResponseStatus && response.ResponseDataset.Tables[0].Rows.Count > 0)
@@ -229,7 +227,7 @@ public partial class NewUserRegistrationS : BasePage
                         userDetailsForODIN.PwdSendMode = 1;
                         userDetailsForODIN.Password = Convert.ToString(dtForODINMessage.Rows[0][16]);
                         userDetailsForODIN.ActivationGUID = strActivationGuid;
-                        LORVETRO.UserBL.User.verifyAndAddUserDetails(userDetailsForODIN.NewUserRegistrationId, Convert.ToString(userDetailsForODIN.ActivationGUID), userDetailsForODIN.EMailId, 2);
+                        LORVETRO.UserBL.User.verifyAndAddUserDetails(userDetailsForODIN.NewUserRegistrationId, userDetailsForODIN.ActivationGUID, userDetailsForODIN.EMailId, 2);
                         UserMSMQUpload.SendUserDataToODIN(userDetailsForODIN);
                     }
                     catch (Exception exUser)
@@ -390,7 +388,7 @@ public partial class NewUserRegistrationS : BasePage
                 userDetails.ProductsAllowed = 0;
                 userDetails.Mode = "A";
                 userDetails.NewUserRegistrationId = ((TextBox)ucUserRegister.FindControl("txtUserId")).Text.Trim().ToUpper();
-                userDetails.GroupId = Convert.ToString(LORVETRO.GenericBL.ConfigManager.VTS_DEFAULT_GROUP_NUR);
+                userDetails.GroupId = LORVETRO.GenericBL.ConfigManager.VTS_DEFAULT_GROUP_NUR;
                 userDetails.UserId = "";
                 userDetails.Category = 4;
                 userDetails.Status = 2;
@@ -417,8 +415,8 @@ public partial class NewUserRegistrationS : BasePage
                 //Save to Masters table, if the User selected state/city is in others
                 if (((TextBox)ucUserRegister.FindControl("txtOtherState")).Text != string.Empty && ((TextBox)ucUserRegister.FindControl("txtOtherCity")).Text != string.Empty)
                 {
-                    userDetails.State = Convert.ToString(((TextBox)ucUserRegister.FindControl("txtOtherState")).Text);
-                    userDetails.City = Convert.ToString(((TextBox)ucUserRegister.FindControl("txtOtherCity")).Text);
+                    userDetails.State = ((TextBox)ucUserRegister.FindControl("txtOtherState")).Text;
+                    userDetails.City = ((TextBox)ucUserRegister.FindControl("txtOtherCity")).Text;
                     //City and State Save
                     GenericMethods.SaveOtherStateCityToMasters(userDetails.State, userDetails.City);
                 }
@@ -429,7 +427,7 @@ public partial class NewUserRegistrationS : BasePage
                 }
 
                 //Save into ClientCountry table
-                GenericMethods.SaveCountryForUser(userDetails.NewUserRegistrationId, ((DropDownList)ucUserRegister.FindControl("ddlCountry")).SelectedValue.ToString(), "A");
+                GenericMethods.SaveCountryForUser(userDetails.NewUserRegistrationId, ((DropDownList)ucUserRegister.FindControl("ddlCountry")).SelectedValue, "A");
 
                 userDetails.PINCode = "";
                 userDetails.Phone = null;
@@ -551,7 +549,7 @@ public partial class NewUserRegistrationS : BasePage
     {
         try
         {
-            lblLogonMsg.Text = Convert.ToString(LORVETRO.GenericBL.ConfigManager.VTS_REGISTRATION_MESSAGE);
+            lblLogonMsg.Text = LORVETRO.GenericBL.ConfigManager.VTS_REGISTRATION_MESSAGE;
             divLoginRegistration.Visible = false;
             divSuccessMsg.Visible = true;
         }
@@ -747,7 +745,7 @@ public partial class NewUserRegistrationS : BasePage
                 GenericResponse response = new GenericResponse();
                 string strMobileNo = ((TextBox)ucUserRegister.FindControl("txtMobile")).Text.Trim();
                 string strOTPNo = GenerateRandomOTP();
-                Password = Convert.ToString(txtRegPassword.Value.Trim());
+                Password = txtRegPassword.Value.Trim();
                 response = LORVETRO.UserBL.User.SaveCheckAndDeleteOTP(strMobileNo, strOTPNo, 1);
                 if (response.ResponseStatus == true)
                 {
