@@ -28,12 +28,12 @@
             <p><asp:CheckBox ID="cbAgree" runat="server" /> I agree to the <a href="<%= strTnC %>" target="_blank">terms and conditions</a></p>
             <p><asp:HyperLink ID="lnkAct" runat="server" Text="An activation link will be mailed to your e-mail ID." /></p>
             <asp:Button ID="btnSubmit" runat="server" OnClientClick="if (!document.getElementById('cbAgree').checked) return false;" />
-            <asp:Button ID="Reset1" runat="server" Text="Clear" CausesValidation="false" OnClick="btnclear_Click" />
+            <asp:Button ID="btnClear" runat="server" Text="Clear" CausesValidation="false" OnClick="btnclear_Click" />
             <asp:Label ID="lblErrorMsg" runat="server" />
         </div>
         <div id="divOTP" runat="server" visible="false">
             <asp:Label ID="lblOTPHeaderMessage" runat="server" /><br />
-            <asp:Label ID="lblEnterOTP" runat="server" /> <asp:TextBox ID="txtOPT" runat="server" MaxLength="10" />
+            <asp:Label ID="lblEnterOTP" runat="server" /> <asp:TextBox ID="txtOTP" runat="server" MaxLength="10" />
             <asp:Button ID="btnConfirmOTP" runat="server" Text="Register" CausesValidation="false" OnClick="btnRegister_Click" />
             <asp:Button ID="btnBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_Click" />
             <asp:Label ID="lblOTPMessage" runat="server" />

@@ -494,7 +494,7 @@ public partial class NewUserRegistrationS : BasePage
         {
             GenericResponse response = new GenericResponse();
             string strMobileNo = ((TextBox)ucUserRegister.FindControl("txtMobile")).Text.Trim();
-            string strOTPNo = txtOPT.Text.Trim();
+            string strOTPNo = txtOTP.Text.Trim();
             if (strOTPNo != string.Empty)
             {
                 response = LORVETRO.UserBL.User.SaveCheckAndDeleteOTP(strMobileNo, strOTPNo, 3);
@@ -754,7 +754,7 @@ public partial class NewUserRegistrationS : BasePage
                     DisableRegistrationControls();
                     cbAgree.Checked = false;
                     OTPCounter = 0;
-                    txtOPT.Text = string.Empty;
+                    txtOTP.Text = string.Empty;
                     lblOTPHeaderMessage.Text = LORVETRO.GenericBL.ConfigManager.VTS_OTP_HEAD_MESSAGE + " " + strMobileNo;
                     lblEnterOTP.Text = LORVETRO.GenericBL.ConfigManager.VTS_OTP_LABEL + ":";
                     lblOTPMessage.Text = string.Empty;
@@ -763,7 +763,7 @@ public partial class NewUserRegistrationS : BasePage
                     divOTP.Visible = true;
                     divActivated.Visible = false;
                 }
-                Reset1.Enabled = false;
+                btnClear.Enabled = false;
             }
         }
         catch (Exception err)

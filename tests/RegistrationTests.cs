@@ -149,7 +149,7 @@ public class RegistrationTests : IDisposable
         string otp = (string)Site.Sql("SELECT otp FROM otp WHERE mobile_no = @p0", mobile);
         Assert.Contains(otp, Site.Mails(mobile + "@sms.localhost").Single());
 
-        site.Post(new Dictionary<string, string> { ["txtOPT"] = otp, ["btnConfirmOTP"] = "Register" });
+        site.Post(new Dictionary<string, string> { ["txtOTP"] = otp, ["btnConfirmOTP"] = "Register" });
         Assert.Equal(Parameter("VTS_REGISTRATION_MESSAGE"), site.Text("lblLogonMsg"));
         Assert.Equal("abc123x", Registered("password"));
         Assert.Equal("A", Site.Received(odin).Mode);
@@ -174,7 +174,7 @@ public class RegistrationTests : IDisposable
     {
         Dictionary<string, string> form = Site.Form(userId, mobile);
         form.Remove("btnSubmit");
-        form["Reset1"] = "Clear";
+        form["btnClear"] = "Clear";
         site.Get();
         site.Post(form);
 
@@ -237,10 +237,10 @@ public class RegistrationTests : IDisposable
         int maxAttempts = int.Parse(Parameter("VTS_OTP_MAX_ATTEMPTS"));
         for (int attempt = 1; attempt < maxAttempts; attempt++)
         {
-            site.Post(new Dictionary<string, string> { ["txtOPT"] = "x", ["btnConfirmOTP"] = "Register" });
+            site.Post(new Dictionary<string, string> { ["txtOTP"] = "x", ["btnConfirmOTP"] = "Register" });
             Assert.Equal(Site.Message("WAVTS11") + " " + attempt + " of Max. " + maxAttempts + " attempts", site.Text("lblOTPMessage"));
         }
-        site.Post(new Dictionary<string, string> { ["txtOPT"] = "x", ["btnConfirmOTP"] = "Register" });
+        site.Post(new Dictionary<string, string> { ["txtOTP"] = "x", ["btnConfirmOTP"] = "Register" });
         Assert.Equal(Site.Message("WAVTS12"), site.Text("lblErrorMsg"));
         Assert.Null(site.Text("divOTP"));
         Assert.Null(Registered("status"));
